@@ -20,7 +20,7 @@ public class Flurry: MonoBehaviour {
         FlurryAgent.Instance.onEndSession();
     }
 
-    void OnApplicatinQuit()
+    void OnApplicationQuit()
     {
         FlurryAgent.Instance.onEndSession();
     }
