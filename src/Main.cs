@@ -227,6 +227,7 @@ public class Main : MonoBehaviour {
     }
 
     void StartGame() {
+        StopCoroutine("SpawnNextCloudDelay");
         phase = PhaseEnum.Game;
         startTime = Time.realtimeSinceStartup;
         score = 0;

@@ -212,7 +212,15 @@ public class GameTests {
         Scene.Run(2f);
         Assert.Single(Engine.scene, o => o.name == "Cloud");
 
-        Tap("Play", 61f);
+        Tap("Play");
+        product = Question();
+        Tap(Button(a => a != product), 0.1f);
+        Back();
+        Tap("Play", 0.5f);
+        var cloud = Cloud();
+        Scene.Run(2f);
+        Assert.Same(cloud, Cloud());
+        Scene.Run(59f);
         CameraAt(10f);
         Tap("RepeatButton");
         AssertHud("60", TextAnchor.UpperRight, Color.white);

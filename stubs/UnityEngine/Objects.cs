@@ -127,14 +127,18 @@ namespace UnityEngine {
 
     public class MonoBehaviour : Component {
         internal bool started;
-        readonly List<IEnumerator> routines = new List<IEnumerator>();
+        readonly List<(string name, IEnumerator routine)> routines = new List<(string, IEnumerator)>();
 
         public void StartCoroutine(string methodName, object value) {
             var method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             var routine = Waiting((IEnumerator)method.Invoke(this, new[] { value }));
             if (routine.MoveNext()) {
-                routines.Add(routine);
+                routines.Add((methodName, routine));
             }
+        }
+
+        public void StopCoroutine(string methodName) {
+            routines.RemoveAll(r => r.name == methodName);
         }
 
         static IEnumerator Waiting(IEnumerator routine) {
@@ -149,7 +153,7 @@ namespace UnityEngine {
 
         internal void RunRoutines() {
             foreach (var routine in routines.ToList()) {
-                if (!routine.MoveNext()) {
+                if (!routine.routine.MoveNext()) {
                     routines.Remove(routine);
                 }
             }
