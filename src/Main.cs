@@ -29,7 +29,7 @@ public class Main : MonoBehaviour {
     AudioSource audioSource;
 
     GameObject buttons;
-    TextMesh highScoreGo;
+    TextMesh highScoreText;
 
     void Awake() {
         instance = this;
@@ -84,11 +84,11 @@ public class Main : MonoBehaviour {
 
     void CheckHighScoreVisible() {
         if (HighScore == 0) {
-            highScoreGo.gameObject.SetActive(false);
+            highScoreText.gameObject.SetActive(false);
         } else {
-            highScoreGo.gameObject.SetActive(true);
-            highScoreGo.text = Strings.Translate("highscore") + ": " + HighScore;
-            highScoreGo.transform.FindChild("Shadow").GetComponent<TextMesh>().text = Strings.Translate("highscore") + ": " + HighScore;
+            highScoreText.gameObject.SetActive(true);
+            highScoreText.text = Strings.Translate("highscore") + ": " + HighScore;
+            highScoreText.transform.FindChild("Shadow").GetComponent<TextMesh>().text = Strings.Translate("highscore") + ": " + HighScore;
         }
     }
 
@@ -98,11 +98,11 @@ public class Main : MonoBehaviour {
 
         TouchHelper.Instance.OnTouchDown += Instance_OnTouchDown;
 
-        audioSource = GetComponent<AudioSource>();;
+        audioSource = GetComponent<AudioSource>();
 
         buttons = transform.Find("buttons").gameObject;
 
-        highScoreGo = GameObject.Find("HighScore").GetComponent<TextMesh>();
+        highScoreText = GameObject.Find("HighScore").GetComponent<TextMesh>();
         CheckHighScoreVisible();
 
         if (AdsShow) {
@@ -127,8 +127,8 @@ public class Main : MonoBehaviour {
 	}
 
     void ApplyLocalization() {
-        foreach (var medal in GameObject.Find("PlzWait").GetComponentsInChildren<TextMesh>()) {
-            medal.text = Strings.Translate("please_wait");
+        foreach (var txt in GameObject.Find("PlzWait").GetComponentsInChildren<TextMesh>()) {
+            txt.text = Strings.Translate("please_wait");
         }
         
         GameObject.Find("RemoveAds")
@@ -260,8 +260,8 @@ public class Main : MonoBehaviour {
             GameObject.Find("Medal").renderer.sharedMaterial = medalNormal;
         }
 
-        foreach (var medal in GameObject.Find("Score").GetComponentsInChildren<TextMesh>()) {
-            medal.text = scoretext;
+        foreach (var txt in GameObject.Find("Score").GetComponentsInChildren<TextMesh>()) {
+            txt.text = scoretext;
         }
     }
 
