@@ -210,7 +210,7 @@ public class Main : MonoBehaviour {
         phase = PhaseEnum.Wait;
         startTime = Time.realtimeSinceStartup;
         buttons.transform.localPosition = new Vector3(0f, -5f, 0f);
-        transform.localPosition = new UnityEngine.Vector3(0f, 35.0f, 0f);
+        transform.localPosition = new Vector3(0f, 35.0f, 0f);
         transform.rotation = Quaternion.identity;
     }
 
@@ -222,7 +222,7 @@ public class Main : MonoBehaviour {
         phase = PhaseEnum.Menu;
         startTime = Time.realtimeSinceStartup;
         buttons.transform.localPosition = new Vector3(0f, -5f, 0f);
-        transform.localPosition = new UnityEngine.Vector3(0f, -5.0f, 0f);
+        transform.localPosition = new Vector3(0f, -5.0f, 0f);
         transform.rotation = Quaternion.identity;
     }
 
@@ -232,7 +232,7 @@ public class Main : MonoBehaviour {
         startTime = Time.realtimeSinceStartup;
         score = 0;
         cloudNum = 0;
-        transform.localPosition = new UnityEngine.Vector3(0f, 0f, 5.0f);
+        transform.localPosition = new Vector3(0f, 0f, 5.0f);
         transform.rotation = Quaternion.identity;
         SpawnNextCloud();
     }
@@ -244,7 +244,7 @@ public class Main : MonoBehaviour {
         phase = PhaseEnum.EndGame;
         startTime = Time.realtimeSinceStartup;
         buttons.transform.localPosition = new Vector3(0f, -5f, 0f);
-        transform.localPosition = new UnityEngine.Vector3(0f, 15.0f, 0f);
+        transform.localPosition = new Vector3(0f, 15.0f, 0f);
         transform.rotation = Quaternion.identity;
 
         String scoretext = Strings.Translate("score");

@@ -65,6 +65,6 @@ public class TouchHelper : MonoBehaviour
     }
 
     public static Vector2 MouseToGUIPosition(Vector2 pos) {
-        return new Vector2(pos.x, UnityEngine.Screen.height - pos.y);
+        return new Vector2(pos.x, Screen.height - pos.y);
     }
 }
