@@ -81,7 +81,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J1_StartShowsTheMenuInEnglishWithTheBanner() {
+    public void StartShowsTheMenuInEnglishWithTheBanner() {
         Start();
         Assert.Equal(new[] { "Please wait", "Please wait" }, Texts("PlzWait"));
         Assert.Equal("Remove\nads", Texts("RemoveAds")[0]);
@@ -92,7 +92,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J1_StartWithAdsOffAndABestScoreHidesTheBalloon() {
+    public void StartWithAdsOffAndABestScoreHidesTheBalloon() {
         PlayerPrefs.SetInt("ads", 0);
         PlayerPrefs.SetInt("highscore", 12);
         Start();
@@ -103,7 +103,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J2_PlayAsksAQuestionWithFiveAnswers() {
+    public void PlayAsksAQuestionWithFiveAnswers() {
         Start();
         Tap("Play");
         Assert.Equal(new[] { "click" }, Heard());
@@ -114,7 +114,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J3_RightAnswerScoresItsWorthConsumesTheCloudAndAsksTheNext() {
+    public void RightAnswerScoresItsWorthConsumesTheCloudAndAsksTheNext() {
         Start();
         Tap("Play");
         Heard();
@@ -135,7 +135,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J4_WrongAnswerMarksTheButtonsLocksThemAndAsksTheNextTwoSecondsLater() {
+    public void WrongAnswerMarksTheButtonsLocksThemAndAsksTheNextTwoSecondsLater() {
         Start();
         Tap("Play");
         Heard();
@@ -166,7 +166,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J5_HudShowsTheScoreAndTheSecondsLeftRedUnderTen() {
+    public void HudShowsTheScoreAndTheSecondsLeftRedUnderTen() {
         Start();
         Tap("Play");
         AssertHud("Score: 0", TextAnchor.UpperLeft, Color.white);
@@ -176,7 +176,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J6_RoundEndAwardsTheMedalCountsUpAndKeepsTheBest() {
+    public void RoundEndAwardsTheMedalCountsUpAndKeepsTheBest() {
         Start();
         Tap("Play");
         int product = Question();
@@ -201,7 +201,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J7_RepeatMenuAndBackMoveBetweenTheScreens() {
+    public void RepeatMenuAndBackMoveBetweenTheScreens() {
         Start();
         Tap("Play");
         int product = Question();
@@ -235,7 +235,7 @@ public class GameTests {
     [InlineData(IAP.StoreAnswer.Unpaid, true)]
     [InlineData(IAP.StoreAnswer.Paid, false)]
     [InlineData(IAP.StoreAnswer.AlreadyOwned, false)]
-    public void J8_RemoveAdsWaitsForTheStoreAndTurnsTheAdsOffWhenPaid(IAP.StoreAnswer answer, bool adsStay) {
+    public void RemoveAdsWaitsForTheStoreAndTurnsTheAdsOffWhenPaid(IAP.StoreAnswer answer, bool adsStay) {
         IAP.Answer = answer;
         Start();
         Tap("Baloon");
@@ -252,7 +252,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J9_TouchHelperReportsDownDragAndUpPerFinger() {
+    public void TouchHelperReportsDownDragAndUpPerFinger() {
         Start();
         var seen = new List<string>();
         TouchHelper.Instance.OnTouchDown += (p, finger) => seen.Add("down " + finger);
@@ -267,7 +267,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J10_BaloonBobsTheHourglassSwingsAndAShakenCloudRocksHalfASecond() {
+    public void BaloonBobsTheHourglassSwingsAndAShakenCloudRocksHalfASecond() {
         Start();
         var baloon = GameObject.Find("Baloon").transform;
         var hourglass = GameObject.Find("Hourglass").transform;
@@ -290,7 +290,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J11_AnalyticsSessionFollowsStartPauseResumeAndQuit() {
+    public void AnalyticsSessionFollowsStartPauseResumeAndQuit() {
         var agent = FlurryAgent.Instance;
         int started = agent.SessionsStarted;
         Start();
@@ -305,7 +305,7 @@ public class GameTests {
     }
 
     [Fact]
-    public void J12_StringsFollowTheDeviceLanguageWhereItsFileExists() {
+    public void StringsFollowTheDeviceLanguageWhereItsFileExists() {
         var file = Path.Combine(AppContext.BaseDirectory, "Resources", "Text", "russian.xml");
         var culture = CultureInfo.CurrentCulture;
         try {
